@@ -5,9 +5,6 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using Rhino;
 using Rhino.Commands;
-using Rhino.Geometry;
-using Rhino.Input;
-using Rhino.Input.Custom;
 using MySubstractionPlugin.Helpers;
 
 namespace MySubstractionPlugin.Commands
