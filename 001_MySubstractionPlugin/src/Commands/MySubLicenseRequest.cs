@@ -18,7 +18,7 @@ namespace MySubstractionPlugin.Commands
 
         public static MySubLicenseRequest Instance { get; private set; }
 
-        public override string EnglishName => "MySubLicenseRequest";
+        public override string EnglishName => "MySubLicenceRequest";
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
@@ -30,7 +30,7 @@ namespace MySubstractionPlugin.Commands
 
         private string GenerateLicenseRequestTemplate()
         {
-            string templateFilePath = @"E:\Zenrovio_S\Rhino-Projects\MySubstractionPlugin\EmailTemplate\LicenseRequestTemplate.txt";
+            string templateFilePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(GetType().Assembly.Location), "EmailTemplate", "LicenseRequestTemplate.txt");
             string template;
             try
             {
