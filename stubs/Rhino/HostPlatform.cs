@@ -19,19 +19,20 @@ namespace Rhino
         public override string ID => "RhinoHost";
     }
 
+    /// <summary>Stands behind Application.Instance; the project calls none of its members.</summary>
     public class ApplicationHandler : WidgetHandler<Application>, Application.IHandler
     {
-        public bool QuitIsSupported => false;
-        public Keys CommonModifier => Keys.Control;
-        public Keys AlternateModifier => Keys.Alt;
-        public string BadgeLabel { get; set; }
-        public bool IsActive => true;
-        public Theme Theme { get; set; }
+        public bool QuitIsSupported => throw new NotSupportedException();
+        public Keys CommonModifier => throw new NotSupportedException();
+        public Keys AlternateModifier => throw new NotSupportedException();
+        public string BadgeLabel { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        public bool IsActive => throw new NotSupportedException();
+        public Theme Theme { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
 
-        public void Attach(object context) { }
-        public void OnMainFormChanged() { }
-        public void Invoke(Action action) => action();
-        public void AsyncInvoke(Action action) => action();
+        public void Attach(object context) => throw new NotSupportedException();
+        public void OnMainFormChanged() => throw new NotSupportedException();
+        public void Invoke(Action action) => throw new NotSupportedException();
+        public void AsyncInvoke(Action action) => throw new NotSupportedException();
         public void Run() => throw new NotSupportedException();
         public void RunIteration() => throw new NotSupportedException();
         public void Quit() => throw new NotSupportedException();
@@ -51,8 +52,8 @@ namespace Rhino
         public IEnumerable<string> Filenames => new[] { FileName };
 
         public void InsertFilter(int index, FileFilter filter) { }
-        public void RemoveFilter(int index) { }
-        public void ClearFilters() { }
+        public void RemoveFilter(int index) => throw new NotSupportedException();
+        public void ClearFilters() => throw new NotSupportedException();
 
         public DialogResult ShowDialog(Window parent)
         {
