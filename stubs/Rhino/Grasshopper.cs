@@ -74,7 +74,7 @@ namespace Grasshopper.Kernel
         bool SetData(int index, object data);
     }
 
-    public class Param
+    internal class Param
     {
         public Param(string nickName, object value)
         {
@@ -96,11 +96,11 @@ namespace Grasshopper.Kernel
         }
 
         public string Name { get; }
-        public List<Param> Inputs { get; } = new List<Param>();
-        public List<Param> Outputs { get; } = new List<Param>();
-        public List<KeyValuePair<GH_RuntimeMessageLevel, string>> Messages { get; } = new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();
-        public GH_Document Document { get; set; }
-        public bool Expired { get; private set; } = true;
+        internal List<Param> Inputs { get; } = new List<Param>();
+        internal List<Param> Outputs { get; } = new List<Param>();
+        internal List<KeyValuePair<GH_RuntimeMessageLevel, string>> Messages { get; } = new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();
+        internal GH_Document Document { get; set; }
+        internal bool Expired { get; private set; } = true;
 
         protected virtual Bitmap Icon => null;
 
