@@ -49,7 +49,7 @@ namespace Rhino
         public string Title { get; set; }
         public Uri Directory { get; set; }
         public bool MultiSelect { get; set; }
-        public IEnumerable<string> Filenames => new[] { FileName };
+        public IEnumerable<string> Filenames => throw new NotSupportedException();
 
         public void InsertFilter(int index, FileFilter filter) { }
         public void RemoveFilter(int index) => throw new NotSupportedException();
