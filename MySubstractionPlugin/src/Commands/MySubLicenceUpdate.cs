@@ -11,18 +11,18 @@ using MySubstractionPlugin.Helpers;
 
 namespace MySubstractionPlugin.Commands
 {
-    public class MyAddtionLicenceUpdate : Rhino.Commands.Command
+    public class MySubLicenceUpdate : Rhino.Commands.Command
     {
         private const string RegistryKeyPath = @"SOFTWARE\MySubstractionProject";
         private const string LicenseFilePathKey = "LicenseFilePath";
         private const string RhinoPluginsPath = @"C:\Program Files\Rhino 7\Plug-ins";
 
-        public MyAddtionLicenceUpdate()
+        public MySubLicenceUpdate()
         {
             Instance = this;
         }
 
-        public static MyAddtionLicenceUpdate Instance { get; private set; }
+        public static MySubLicenceUpdate Instance { get; private set; }
 
         public override string EnglishName => "MySubLicenceUpdate";
 
