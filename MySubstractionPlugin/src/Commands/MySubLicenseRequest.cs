@@ -42,14 +42,12 @@ namespace MySubstractionPlugin.Commands
                 return string.Empty;
             }
 
-            var request = template
+            return template
                 .Replace("{ComputerName}", Environment.MachineName)
                 .Replace("{Domain}", Environment.UserDomainName)
                 .Replace("{MacAddress}", GetMacAddress())
                 .Replace("{Date}", DateTime.Now.ToString("yyyyMMdd"))
                 .Replace("{IPAddress}", GetLocalIPAddress());
-
-            return request;
         }
 
 
